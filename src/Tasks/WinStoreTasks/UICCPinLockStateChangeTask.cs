@@ -28,7 +28,7 @@ namespace WinStoreTasks
             CoreTelemetry.StoreBackgroundTask(CoreTelemetry.BackgroundTaskStage.Start, taskInstance?.Task?.Name, "UICC Pin Lock Task suspend count " + taskInstance?.SuspendedCount);
             try
             {
-                await MODiscoveryController.EnsureFreshnessAsync(force: true);
+                await MODiscoveryController.EnsureFreshnessAsync(forced: true);
             }
             catch (Exception ex)
             {

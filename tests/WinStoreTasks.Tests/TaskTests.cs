@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using Windows.ApplicationModel.AppService;
+using Windows.ApplicationModel.Background;
+using Windows.Foundation.Collections;
+using Windows.Storage;
+using WinStore.Core.Configuration;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WinStoreTasks.Tests
+{
+    // Each test activates the task classes by name, as the host (example/) does, on a device whose
+    // Store configuration is new, and reads what the tasks logged.
+    public sealed class TaskTests
+    {
+        readonly StringWriter _output = new StringWriter();
+
+        public TaskTests()
+        {
+            ApplicationData.Current.LocalSettings.CreateContainer("StoreConfiguration", ApplicationDataCreateDisposition.Always).Values.Clear();
+            Environment.SetEnvironmentVariable("STORE_SIM_OPERATOR", "310260");
+            Environment.SetEnvironmentVariable("STORE_OEMID", "Contoso");
+            Environment.SetEnvironmentVariable("STORE_SCMID", "ContosoSCM");
+            Console.SetOut(_output);
+        }
+
+        private static IBackgroundTask Activate(string className)
+        {
+            return (IBackgroundTask)Activator.CreateInstance(Assembly.Load("WinStoreTasks").GetType("WinStoreTasks." + className, true));
+        }
+
+        private static Task Run(string className)
+        {
+            var instance = new HostTaskInstance(className, null);
+            Activate(className).Run(instance);
+            return instance.Completion;
+        }
+
+        private static async Task<AppServiceResponse> Send(ValueSet message, string serviceName = "microsoft-storeconfig")
+        {
+            var connection = new AppServiceConnection();
+            Activate("StoreConfigurationTask2").Run(new HostTaskInstance("StoreConfigurationTask2", new AppServiceTriggerDetails { Name = serviceName, AppServiceConnection = connection }));
+            return await connection.SendMessageAsync(message);
+        }
+
+        [Fact]
+        public async Task MODiscoveryTask2_takes_the_SIM_operator()
+        {
+            await Run("MODiscoveryTask2");
+            Assert.Equal("310260", StoreConfiguration.Moid);
+        }
+
+        [Fact]
+        public async Task OEMDiscoveryTask2_takes_the_device_ids_and_promotes_the_preinstalled_apps()
+        {
+            await Run("OEMDiscoveryTask2");
+            Assert.Equal(("Contoso", "ContosoSCM"), (StoreConfiguration.Oemid, StoreConfiguration.Scmid));
+            Assert.Contains("Promoted the preinstalled apps of OEMID=Contoso", _output.ToString());
+        }
+
+        [Fact]
+        public async Task StoreConfigurationTask2_answers_GetConfiguration()
+        {
+            await Send(new ValueSet { { "Command", "MODiscovery" } });
+            var response = await Send(new ValueSet { { "Command", "GetConfiguration" } });
+            Assert.Equal(AppServiceResponseStatus.Success, response.Status);
+            Assert.Equal(9, response.Message.Count);
+            Assert.Equal("310260", response.Message["MOID"]);
+        }
+
+        [Theory]
+        [InlineData("PreInstallRegisterTask2", "Registered the preinstalled apps")]
+        [InlineData("StoreUpdateTask2", "Background install ran[\\s\\S]*Content cache ran[\\s\\S]*Checked for updates")]
+        [InlineData("TileUpdateTask2", "Updated the live tiles")]
+        public async Task Task_does_its_work(string className, string log)
+        {
+            await Run(className);
+            Assert.Matches(log, _output.ToString());
+        }
+
+        [Fact]
+        public async Task UICCPinLockStateChangeHandler_rediscovers_the_operator()
+        {
+            await Run("UICCPinLockStateChangeHandler");
+            Assert.Equal("310260", StoreConfiguration.Moid);
+        }
+    }
+}
