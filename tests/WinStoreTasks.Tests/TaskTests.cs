@@ -88,5 +88,63 @@ namespace WinStoreTasks.Tests
             await Run("UICCPinLockStateChangeHandler");
             Assert.Equal("310260", StoreConfiguration.Moid);
         }
+
+        [Fact]
+        public async Task Test_hooks_run_the_same_work()
+        {
+            await ((IMODiscoveryTaskClass)Activate("MODiscoveryTask2")).RunTestHook(new HostTaskInstance("MODiscoveryTask2", null));
+            var configuration = await ((IStoreConfigurationTaskClass)Activate("StoreConfigurationTask2")).HandleCommandTestHook("GetConfiguration");
+            Assert.Equal("310260", configuration["MOID"]);
+        }
+
+        [Fact]
+        public async Task StoreConfigurationTask2_answers_UnknownCommand_and_serves_only_its_own_name()
+        {
+            Assert.Equal("Foo", (await Send(new ValueSet { { "Command", "Foo" } })).Message["UnknownCommand"]);
+            var response = await Send(new ValueSet());
+            Assert.True(response.Message.ContainsKey("UnknownCommand"));
+            Assert.Null(response.Message["UnknownCommand"]);
+            Assert.Equal(AppServiceResponseStatus.Failure, (await Send(new ValueSet { { "Command", "GetConfiguration" } }, "microsoft-other")).Status);
+        }
+
+        [Fact]
+        public async Task Only_forced_MO_discovery_takes_a_new_SIM_within_a_day()
+        {
+            await Run("MODiscoveryTask2");
+            Environment.SetEnvironmentVariable("STORE_SIM_OPERATOR", "23410");
+            await Run("MODiscoveryTask2");
+            Assert.Equal("310260", StoreConfiguration.Moid);
+            await Run("UICCPinLockStateChangeHandler");
+            Assert.Equal("23410", StoreConfiguration.Moid);
+            Environment.SetEnvironmentVariable("STORE_SIM_OPERATOR", "26201");
+            await Send(new ValueSet { { "Command", "MODiscovery" } });
+            Assert.Equal("26201", StoreConfiguration.Moid);
+        }
+
+        [Fact]
+        public async Task Each_discovery_task_counts_only_its_own_runs()
+        {
+            long mo = TaskSettings2.MODiscoveryTaskRunCount, oem = TaskSettings2.OEMDiscoveryTaskRunCount;
+            await Run("MODiscoveryTask2");
+            Assert.Equal((mo + 1, oem), (TaskSettings2.MODiscoveryTaskRunCount, TaskSettings2.OEMDiscoveryTaskRunCount));
+            await Run("OEMDiscoveryTask2");
+            Assert.Equal((mo + 1, oem + 1), (TaskSettings2.MODiscoveryTaskRunCount, TaskSettings2.OEMDiscoveryTaskRunCount));
+        }
+
+        [Theory]
+        [InlineData("MODiscoveryTask2", "MODiscovery")]
+        [InlineData("OEMDiscoveryTask2", "OEMDiscovery")]
+        [InlineData("PreInstallRegisterTask2", "PreInstallRegisterTask2")]
+        [InlineData("StoreConfigurationTask2", "StoreConfiguration")]
+        [InlineData("StoreUpdateTask2", "StoreUpdateTask2")]
+        [InlineData("TileUpdateTask2", "TileUpdate")]
+        [InlineData("UICCPinLockStateChangeHandler", "UICCPinLockStateChange")]
+        public void Cancelling_a_task_records_its_name_and_the_reason(string className, string taskName)
+        {
+            var instance = new HostTaskInstance(className, null);
+            Activate(className).Run(instance);
+            instance.Cancel(BackgroundTaskCancellationReason.Terminating);
+            Assert.Contains("Task=" + taskName + " Details=Terminating", _output.ToString());
+        }
     }
 }
