@@ -47,10 +47,12 @@ namespace WinStoreTasks.Tests
             return await connection.SendMessageAsync(message);
         }
 
-        [Fact]
-        public async Task MODiscoveryTask2_takes_the_SIM_operator()
+        [Theory]
+        [InlineData("MODiscoveryTask2")]
+        [InlineData("UICCPinLockStateChangeHandler")]
+        public async Task Discovery_takes_the_SIM_operator(string className)
         {
-            await Run("MODiscoveryTask2");
+            await Run(className);
             Assert.Equal("310260", StoreConfiguration.Moid);
         }
 
@@ -80,13 +82,6 @@ namespace WinStoreTasks.Tests
         {
             await Run(className);
             Assert.Matches(log, _output.ToString());
-        }
-
-        [Fact]
-        public async Task UICCPinLockStateChangeHandler_rediscovers_the_operator()
-        {
-            await Run("UICCPinLockStateChangeHandler");
-            Assert.Equal("310260", StoreConfiguration.Moid);
         }
 
         [Fact]
