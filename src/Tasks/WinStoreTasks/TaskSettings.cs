@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using Windows.Storage;
 
 namespace WinStoreTasks
@@ -63,22 +62,22 @@ namespace WinStoreTasks
             return _TaskSettingsContainer;
         }
 
-        public static bool ValueExists([In] string key)
+        public static bool ValueExists(string key)
         {
             return GetContainer().Values.ContainsKey(key);
         }
 
-        public static string GetStringValue([In] string key)
+        public static string GetStringValue(string key)
         {
             return GetContainer().Values[key] as string;
         }
 
-        public static void SetStringValue([In] string key, [In] string value)
+        public static void SetStringValue(string key, string value)
         {
             GetContainer().Values[key] = value;
         }
 
-        public static long GetLongValue([In] string key)
+        public static long GetLongValue(string key)
         {
             var stringValue = GetStringValue(key);
             long result = 0;
@@ -86,7 +85,7 @@ namespace WinStoreTasks
             return result;
         }
 
-        public static void SetLongValue([In] string key, [In] long value)
+        public static void SetLongValue(string key, long value)
         {
             SetStringValue(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
