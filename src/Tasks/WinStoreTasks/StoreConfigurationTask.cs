@@ -52,11 +52,9 @@ namespace WinStoreTasks
 
             try
             {
-                ValueSet resultValue = new ValueSet();
-
                 var request = args?.Request;
                 var command = request?.Message?.ContainsKey("Command") == true ? request.Message["Command"] as string : null;
-                resultValue = await HandleCommandAsync(command);
+                ValueSet resultValue = await HandleCommandAsync(command);
 
                 if (request != null)
                 {
